@@ -53,12 +53,6 @@ namespace Subassembly
                     recompileProxyDLL = true;
                 }
             }
-            else
-            {
-                // With a library present but no template, the existing library is never loaded and
-                // every field stays null, so each forwarding method fails on its first call.
-                return;
-            }
             if (recompileProxyDLL)
             {
                 string dllTemplate = File.ReadAllText(proxyDLLTemplatePath);
