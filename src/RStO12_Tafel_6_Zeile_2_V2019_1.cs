@@ -80,8 +80,8 @@ namespace Subassembly
         //Extract Method information for nested subassembly
         private static void InitializeMethods(string dllFile)
         {
-            // Any load, lookup or construction failure is swallowed here, leaving whatever fields
-            // were already set and the rest null.
+            // Any load, lookup or construction failure escapes the static constructor with its own
+            // cause, as a compile error does.
             try
             {                
                 Assembly assembly = Assembly.LoadFrom(dllFile);              
@@ -99,6 +99,7 @@ namespace Subassembly
             }
             catch (Exception)
             {                
+                throw;
             }
         
         }                
