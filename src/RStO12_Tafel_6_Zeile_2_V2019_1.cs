@@ -61,11 +61,8 @@ namespace Subassembly
                 string sourcecode = dllTemplate.Replace("%SubassemblyClassName_Proxy%", "RStO12_Tafel_6_Zeile_2_V2019_1");
                 sourcecode = sourcecode.Replace("%XamlFileName_Proxy%", "86e8c5b9b7a4495f947b206b11b92ad2");
                 sourcecode = sourcecode.Replace("%Version_Proxy%", "13.0.613.0");
-                string dllGenericsDLL = "System.Windows.Forms.dll";
-                string dllGenericsDLL2 = "Microsoft.CSharp.dll";
-                string dllGenericsDLL3 = "System.dll";
                 string[] assembliesReferenced = new string[] {
-		        dllGenericsDLL, dllGenericsDLL2, dllGenericsDLL3};
+		        "System.Windows.Forms.dll", "Microsoft.CSharp.dll", "System.dll"};
                 if ((File.Exists(proxyDLLPath) == true))
                 {
                     // The old library is removed before compiling so a failed build leaves no
